@@ -7,7 +7,7 @@ using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using XMLS;
 
-public class manage_apply : System.Web.UI.Page, System.Web.SessionState.IRequiresSessionState
+public class tools_setup_apply : System.Web.UI.Page, System.Web.SessionState.IRequiresSessionState
 {
     protected global::System.Web.UI.HtmlControls.HtmlGenericControl divErr;
 
