@@ -1,0 +1,1 @@
+<%@ Page Language="C#" Src="exit.aspx.cs" Inherits="tools_exit" %>

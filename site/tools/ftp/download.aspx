@@ -1,0 +1,1 @@
+<%@ Page Language="C#" Src="download.aspx.cs" Inherits="manage_download" %>
