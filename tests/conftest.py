@@ -57,7 +57,7 @@ class Site:
         return session
 
     def restarted(self):
-        time.sleep(1)
+        time.sleep(2)
         wait_for(self.url + '/tools/default.aspx')
 
 

@@ -1,4 +1,5 @@
 using System.Configuration;
+using System.Threading;
 using System.Web;
 
 namespace XMLS
@@ -15,6 +16,7 @@ namespace XMLS
 
         private static readonly string directory = ConfigurationManager.AppSettings["XMLSDirectory"];
         private static readonly string startShell = XMLSMapFile.GetKeyValue(XMLSFile.GetMapPath("data/shell.map.config"), "startShell");
+        private static Timer restart;
 
         /// <summary>
         /// 模块目录(相对于站点根目录)
@@ -33,11 +35,11 @@ namespace XMLS
         }
 
         /// <summary>
-        /// 重启系统
+        /// 重启系统: 一秒后卸载应用程序域, 让当前请求先完成; 之后的请求重新读取设置
         /// </summary>
         public static void Restart()
         {
-            HttpRuntime.UnloadAppDomain();
+            restart = new Timer(delegate { HttpRuntime.UnloadAppDomain(); }, null, 1000, Timeout.Infinite);
         }
     }
 }
