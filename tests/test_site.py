@@ -47,9 +47,11 @@ def test_system_page_reads_settings_once_per_start(site):
 
 def test_module_list(site):
     os.makedirs(site.path('shell', 'news'))
-    text = site.signed_in().get(site.url + '/tools/shell/default.aspx').text
+    session = site.signed_in()
+    text = session.get(site.url + '/tools/shell/default.aspx').text
     assert '<a href="apply.aspx?shell=default">' in text
     assert '<a href="apply.aspx?shell=news">' in text
+    assert 'id="response_config" name="response_config" value="default"' in session.get(site.url + '/tools/shell/apply.aspx?shell=default').text
 
 
 def test_xmls_page_shows_a_page_of_the_start_module(site):
