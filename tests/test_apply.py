@@ -49,6 +49,9 @@ def test_access(site):
     assert '<option value="access">access</option>' in text and '<select name="connection_news"/>' in text
     assert '<option value="news.local.access.config">local</option>' in text and '>backup</option>' in text
     assert 'disabled' not in text
+    module(site, 'R&D', {'R&D.local.access.config': 'local'})
+    text = site.signed_in().get(site.url + '/tools/shell/apply.aspx?shell=R%26D').text
+    assert '>R&amp;D</span>' in text and "'apply.aspx?shell=R%26D&dbtype='+this.value" in text
 
     fields = {'dbtype': 'access', 'connection_news': 'news.backup.access.config', 'Button1': '启用'}
     text = site.submit(site.signed_in(), page, fields).text
@@ -84,7 +87,7 @@ def test_sql_server(site, mssql):
     site.restarted()
 
 
-def test_nothing_changes_on_failure(site, mssql):
+def test_failure_changes_nothing_and_no_shell_applies_default(site, mssql):
     module(site, 'bad', {'bad.remote.mssql.config': 'INSERT INTO missing VALUES (1);'})
     shell = start_shell(site)
     fields = {'dbtype': 'mssql', 'connection_bad': 'bad.remote.mssql.config', 'bad_dbhost': '127.0.0.1,%d' % mssql[0],
@@ -92,6 +95,8 @@ def test_nothing_changes_on_failure(site, mssql):
     r = site.submit(site.signed_in(), '/tools/shell/apply.aspx?shell=bad&dbtype=mssql', fields)
     assert r.status_code == 500 and 'no such table: missing' in r.text
 
-    r = site.submit(site.signed_in(), '/tools/shell/apply.aspx', fields)
-    assert r.status_code == 200 and '操作成功' not in r.text
     assert rows(site, 'bad') == [] and start_shell(site) == shell
+
+    r = site.submit(site.signed_in(), '/tools/shell/apply.aspx', {'dbtype': 'access', 'Button1': '启用'})
+    assert 'value="操作成功"' in r.text and start_shell(site) == 'default'
+    site.restarted()

@@ -35,7 +35,7 @@ public class manage_apply : System.Web.UI.Page
         {
             shell = "default";
         }
-        this.divShell.InnerHtml = shell;
+        this.divShell.InnerHtml = HttpUtility.HtmlEncode(shell);
         string dbtype = Request.QueryString["dbtype"];
         if (!IsPostBack || !string.IsNullOrEmpty(dbtype))
         {
@@ -43,7 +43,7 @@ public class manage_apply : System.Web.UI.Page
             if (list.Count > 0)
             {
                 StringBuilder options = new StringBuilder();
-                options.AppendFormat("<tr><th align=\"right\">当前可用的数据库类型</th><td style=\"color:red\"><select name=\"dbtype\" onchange=\"window.location='apply.aspx?shell={0}&dbtype='+this.value\">", shell, dbtype);
+                options.AppendFormat("<tr><th align=\"right\">当前可用的数据库类型</th><td style=\"color:red\"><select name=\"dbtype\" onchange=\"window.location='apply.aspx?shell={0}&dbtype='+this.value\">", HttpUtility.UrlEncode(shell), dbtype);
                 for (int i = 0; i < list.Count; i++)
                 {
                     if (dbtype != list[i].ToString())
@@ -180,7 +180,7 @@ public class manage_apply : System.Web.UI.Page
     }
     protected void Button1_Click(object sender, EventArgs e)
     {
-        string shell = Request.QueryString["shell"];
+        string shell = response_config.Value;
         if (!IsPlainFileName(shell))
         {
             return;
