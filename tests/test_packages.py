@@ -104,15 +104,18 @@ def test_receive_from_a_url(site, tmp_path):
     server = http.server.ThreadingHTTPServer(('127.0.0.1', 0), handler)
     threading.Thread(target=server.serve_forever, daemon=True).start()
     url = 'http://127.0.0.1:%d/pkg.zip' % server.server_address[1]
+    session = site.signed_in()
     try:
-        r = requests.get(site.url + '/tools/getfile.aspx?url=%s&name=%s' % (des(url), des('got')))
+        r = requests.get(site.url + '/tools/getfile.aspx?url=%s&name=%s' % (des(url), des('signed-out')))
+        assert r.url == site.url + '/tools/default.aspx' and not os.path.exists(site.path('setup', 'signed-out.zip'))
+        r = session.get(site.url + '/tools/getfile.aspx?url=%s&name=%s' % (des(url), des('got')))
         assert '模块[got]接收成功' in r.text and 'href="setup/default.aspx"' in r.text
         assert open(site.path('setup', 'got.zip'), 'rb').read() == (tmp_path / 'pkg.zip').read_bytes()
 
         for query in ('url=%s&name=%s' % (des(url), des('a/b')),
                       'url=%s&name=%s' % (des('http://127.0.0.1:%d/pkg.zip' % free_port()), des('lost')),
                       'url=bad&name=bad'):
-            r = requests.get(site.url + '/tools/getfile.aspx?' + query)
+            r = session.get(site.url + '/tools/getfile.aspx?' + query)
             assert r.status_code == 200 and '接收成功' not in r.text
         assert not os.path.exists(site.path('setup', 'lost.zip'))
     finally:

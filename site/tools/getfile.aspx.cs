@@ -12,6 +12,10 @@ public class tools_getfile:System.Web.UI.Page {
     protected HtmlGenericControl divBody;
 
     protected void Page_Load(object sender , EventArgs e) {
+        if ( Session["adminSession"] == null ) {
+            Response.Redirect("default.aspx");
+            Response.End();
+        }
         String url = XMLSSecurity.DecryptDES(Request.QueryString.Get("url") , "KEY_HERE");
         String file = XMLSSecurity.DecryptDES(Request.QueryString.Get("name") , "KEY_HERE");
         if ( Download(url , file) ) {
