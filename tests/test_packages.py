@@ -30,9 +30,11 @@ def test_upload_list_and_download(site, tmp_path):
     r = site.submit(session, '/tools/setup/default.aspx', {'Button1': '上传'}, files={'FileUpload1': ('up.zip', data)})
     assert open(site.path('setup', 'up.zip'), 'rb').read() == data
     assert '<td>up</td>' in r.text and '<a href="apply.aspx?setup=up.zip">' in r.text
+    site.submit(session, '/tools/setup/default.aspx', {'Button1': '上传'}, files={'FileUpload1': ('notes.txt', b'notes')})
+    assert not os.path.exists(site.path('setup', 'notes.txt'))
 
     link = r.text.split('<a href="../ftp/download.aspx?file=')[1].split('"')[0]
-    r = session.get(site.url + '/tools/ftp/download.aspx?file=' + urllib.parse.quote(link))
+    r = session.get(site.url + '/tools/ftp/download.aspx?file=' + link)
     assert r.content == data and r.headers['Content-Disposition'] == 'attachment; filename=up.zip'
 
     r = session.get(site.url + '/tools/ftp/download.aspx?file=' + urllib.parse.quote(site.path('setup', 'none.zip')))

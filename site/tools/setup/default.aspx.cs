@@ -37,8 +37,8 @@ public partial class tools_shell_default : System.Web.UI.Page
                 {
                     sbHtml.Append("<tr height=\"25\"><td><img src=\"../images/8.png\"/></td>");
                     sbHtml.AppendFormat("<td>{0}</td>", info.Name.Substring(0, info.Name.Length - 4));
-                    sbHtml.AppendFormat("<td><a href=\"apply.aspx?setup={0}\"><img src=\"../images/72.png\" width=\"16\" height=\"16\" border=\"0\" align=\"absmiddle\" /> 安装</a>", info.Name);
-                    sbHtml.AppendFormat("<td><a href=\"../ftp/download.aspx?file={0}\" target=\"_blank\"><img src=\"../images/9.png\" height=\"16\" width=\"16\" align=\"absmiddle\" border=\"0\"/>下载</a></td>", info.FullName);
+                    sbHtml.AppendFormat("<td><a href=\"apply.aspx?setup={0}\"><img src=\"../images/72.png\" width=\"16\" height=\"16\" border=\"0\" align=\"absmiddle\" /> 安装</a>", HttpUtility.UrlEncode(info.Name));
+                    sbHtml.AppendFormat("<td><a href=\"../ftp/download.aspx?file={0}\" target=\"_blank\"><img src=\"../images/9.png\" height=\"16\" width=\"16\" align=\"absmiddle\" border=\"0\"/>下载</a></td>", HttpUtility.UrlEncode(info.FullName));
                 }
             }
             sbHtml.Append("</table>");
@@ -48,7 +48,7 @@ public partial class tools_shell_default : System.Web.UI.Page
     }
     protected void Button1_Click(object sender, EventArgs e)
     {
-        if (FileUpload1.HasFile)
+        if (FileUpload1.HasFile && FileUpload1.FileName.EndsWith(".zip"))
         {
             FileUpload1.SaveAs(XMLSFile.GetMapPath("setup/" + FileUpload1.FileName));
         }
