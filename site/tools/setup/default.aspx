@@ -1,4 +1,4 @@
-<%@ Page Language="C#" Src="default.aspx.cs" Inherits="tools_shell_default" %>
+<%@ Page Language="C#" Src="default.aspx.cs" Inherits="tools_setup_default" %>
 <html>
 <head><title>安装包</title></head>
 <body>

@@ -9,7 +9,7 @@ using System.IO;
 using XMLS;
 using System.Text;
 
-public partial class tools_shell_default : System.Web.UI.Page
+public partial class tools_setup_default : System.Web.UI.Page
 {
     protected HtmlGenericControl divBody;
     protected FileUpload FileUpload1;
