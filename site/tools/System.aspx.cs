@@ -28,9 +28,9 @@ public class tools_system : System.Web.UI.Page
         sb.AppendFormat("<b>起动目录:</b>{0}<br/>", XMLS.XMLSGlobal.StartShell);
         // Reads the DLL's file version from disk under the application root; throws if the file is
         // missing.
-        System.Diagnostics.FileVersionInfo vermi = System.Diagnostics.FileVersionInfo.GetVersionInfo(XMLS.XMLSFile.GetMapPath("bin/xmls.dll"));
+        System.Diagnostics.FileVersionInfo versionInfo = System.Diagnostics.FileVersionInfo.GetVersionInfo(XMLS.XMLSFile.GetMapPath("bin/xmls.dll"));
         sb.AppendFormat("<b>产品版本:</b>{0}<br/>", "2.0");
-        sb.AppendFormat("<b>XMLS文件版本:</b>{0}<br/>", vermi.FileVersion);
+        sb.AppendFormat("<b>XMLS文件版本:</b>{0}<br/>", versionInfo.FileVersion);
         // Any GET with restart=1 restarts the system, so reloading the confirmation page restarts
         // it again.
         if (Request.QueryString["restart"] == "1")

@@ -151,15 +151,15 @@ public class tools_shell_pack : System.Web.UI.Page, System.Web.SessionState.IReq
     {
         string currentdir = path.FullName;
         FileInfo[] files = path.GetFiles();
-        string besPath, fileFullName;
+        string fileDesPath, fileFullName;
         foreach (FileInfo file in files)
         {
             fileFullName = file.FullName;
             // The source folder prefix in each file path is swapped for the target folder, keeping
             // the file name.
-            besPath = fileFullName.Replace(currentdir, desPath);
+            fileDesPath = fileFullName.Replace(currentdir, desPath);
             // Binaries already in the application's bin folder are overwritten without warning.
-            file.CopyTo(besPath, true);
+            file.CopyTo(fileDesPath, true);
         }
     }
 }
