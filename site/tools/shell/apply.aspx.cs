@@ -39,11 +39,11 @@ public class manage_apply : System.Web.UI.Page
         string dbtype = Request.QueryString["dbtype"];
         if (!IsPostBack || !string.IsNullOrEmpty(dbtype))
         {
-            ArrayList list = BulidDbTypeList(shell);
+            ArrayList list = BuildDbTypeList(shell);
             if (list.Count > 0)
             {
                 StringBuilder options = new StringBuilder();
-                options.AppendFormat("<tr><th align=\"right\">当前可用的数据库类型</th><td style=\"color:red\"><select name=\"dbtype\" onchange=\"window.location='apply.aspx?shell={0}&dbtype='+this.value\">", HttpUtility.UrlEncode(shell), dbtype);
+                options.AppendFormat("<tr><th align=\"right\">当前可用的数据库类型</th><td style=\"color:red\"><select name=\"dbtype\" onchange=\"window.location='apply.aspx?shell={0}&dbtype='+this.value\">", HttpUtility.UrlEncode(shell));
                 for (int i = 0; i < list.Count; i++)
                 {
                     if (dbtype != list[i].ToString())
@@ -73,13 +73,13 @@ public class manage_apply : System.Web.UI.Page
                 }
 
                 dbtype = dbtype + ".config";
-                options.Append(BulidDbConnectionList(shell, dbtype));
+                options.Append(BuildDbConnectionList(shell, dbtype));
                 Literal1.Text = options.ToString();
             }
             response_config.Value = shell;
         }
     }
-    protected ArrayList BulidDbTypeList(string shell)
+    protected ArrayList BuildDbTypeList(string shell)
     {
         DirectoryInfo dicInfo = new DirectoryInfo(XMLSFile.GetShellFilePath(shell, "data"));
         ArrayList list = new ArrayList();
@@ -104,7 +104,7 @@ public class manage_apply : System.Web.UI.Page
         }
         return list;
     }
-    protected string BulidDbConnectionList(string shell, string type)
+    protected string BuildDbConnectionList(string shell, string type)
     {
         DirectoryInfo dicInfo = new DirectoryInfo(XMLSFile.GetShellFilePath(shell, "data"));
         StringBuilder html = new StringBuilder();
